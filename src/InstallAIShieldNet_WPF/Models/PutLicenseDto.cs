@@ -1,0 +1,10 @@
+namespace InstallAIShieldNet_WPF.Models
+{
+    internal class PutLicenseDto
+    {
+        public string status { get; set; }
+        public string message { get; set; }
+        public string detail { get; set; }
+
+    }
+}

@@ -1,0 +1,6 @@
+namespace InstallAIShieldNet_WPF.Utils
+{
+    internal class Utility
+    {
+    }
+}
