@@ -49,6 +49,19 @@ namespace InstallAIShieldNet_WPF.Tests
         }
 
         [Fact]
+        public void ClearFolder_RemovesFolderWithNestedSubfolders()
+        {
+            string folder = Path.Combine(workDirectory, "old");
+            Directory.CreateDirectory(Path.Combine(folder, "a", "b"));
+            File.WriteAllText(Path.Combine(folder, "top.txt"), "x");
+            File.WriteAllText(Path.Combine(folder, "a", "b", "deep.txt"), "x");
+
+            InstallPackage.ClearFolder(folder);
+
+            Assert.False(Directory.Exists(folder));
+        }
+
+        [Fact]
         public async Task DownloadFileAsync_WritesServedBytesAndThrowsOnNotFound()
         {
             // A free port on this machine

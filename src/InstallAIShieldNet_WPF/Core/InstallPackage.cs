@@ -19,7 +19,6 @@ namespace InstallAIShieldNet_WPF.Core
             foreach (DirectoryInfo subDirectory in folder.GetDirectories())
             {
                 ClearFolder(subDirectory.FullName);
-                subDirectory.Delete();
             }
 
             Directory.Delete(folderName);
