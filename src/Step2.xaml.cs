@@ -158,7 +158,7 @@ namespace InstallAIShieldNet_WPF
                     ShowNotification(executableFilePath);
                 }
             }
-            catch (HttpRequestException ex)
+            catch (Exception ex)
             {
                 ShowNotification("Unknown error! Please try again later.");
             }
