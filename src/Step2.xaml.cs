@@ -82,7 +82,7 @@ namespace InstallAIShieldNet_WPF
                 string company_name = loginData.company_name;
                 if (string.IsNullOrWhiteSpace(accessToken))
                 {
-                    txtProgress.Text += "* Failed to retrieve token. Try again later." + Environment.NewLine; ;
+                    txtProgress.Text += "* Failed to retrieve token. Try again later." + Environment.NewLine;
                     ShowNotification("Failed to retrieve token.");
                     return;
                 }
@@ -115,7 +115,7 @@ namespace InstallAIShieldNet_WPF
                     companyName = companyName,
                 }, Newtonsoft.Json.Formatting.Indented);
 
-                txtProgress.Text += "Adding registry key..." + Environment.NewLine; ;
+                txtProgress.Text += "Adding registry key..." + Environment.NewLine;
                 string registryPath = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\" + this.appName;
                 using (RegistryKey key = Registry.LocalMachine.CreateSubKey(registryPath))
                 {
@@ -131,11 +131,11 @@ namespace InstallAIShieldNet_WPF
                 }
                 CreateStartupTask(installPath, this.appName);
                 //Install AI Shield Net_WPF.exe
-                txtProgress.Text += $"Installing {appName}..." + Environment.NewLine; ;
+                txtProgress.Text += $"Installing {appName}..." + Environment.NewLine;
                 string executableFilePath = InstallAIShieldNet(this.appName, installPath);
                 // Update license json
                 File.WriteAllText(licenseFilePath, licenseJson);
-                txtProgress.Text += "Install license successfully!" + Environment.NewLine; ;
+                txtProgress.Text += "Install license successfully!" + Environment.NewLine;
                 //Start  AI Shield Net
                 if (!executableFilePath.StartsWith("Error"))
                 {
@@ -149,7 +149,7 @@ namespace InstallAIShieldNet_WPF
                     }
                     else
                     {
-                        txtProgress.Text += appName + " started successfully!" + Environment.NewLine; ;
+                        txtProgress.Text += appName + " started successfully!" + Environment.NewLine;
                     }
                     this.InstallFinished?.Invoke();
                 }
@@ -169,7 +169,7 @@ namespace InstallAIShieldNet_WPF
             string error = InstallPackage.ExtractZipFile(zipPath, installPath);
             if (error != "")
             {
-                txtProgress.Text += error + Environment.NewLine; ;
+                txtProgress.Text += error + Environment.NewLine;
                 return "Error: " + error;
             }
             string executableFilePath = Path.Combine(installPath, appName + ".exe");
